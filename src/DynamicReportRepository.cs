@@ -19,7 +19,7 @@ namespace Lordetro.Em2s.Application.Reporting.Dynamic
                 .AsQueryable()
                 .AsNoTracking();
 
-            ISet<Guid> hierarchyIds = query.HierarchyNode?
+            ISet<Guid> hierarchyIds = (ISet<Guid>)query.HierarchyNode?
                 .GetNodeHierarchyIds()
                 .ToHashSet()
                 ?? ImmutableHashSet<Guid>.Empty;

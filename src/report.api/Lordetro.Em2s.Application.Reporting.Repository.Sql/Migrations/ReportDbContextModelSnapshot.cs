@@ -6,8 +6,6 @@ using Microsoft.EntityFrameworkCore.Storage.ValueConversion;
 using NpgsqlTypes;
 using Lordetro.Em2s.Application.Reporting.Dynamic;
 using Lordetro.Em2s.Application.Reporting.Repository.Sql;
-using Lordetro.Em2s.Application.Reporting.Repository.Sql.Logging;
-using Lordetro.Em2s.Application.Reporting.Repository.Sql.Template;
 
 #nullable disable
 

@@ -66,6 +66,7 @@ internal sealed class ReportDbContext : DbContext
       .HasMany(elt => elt.TimeSeries)
       .WithOne(elt => elt.TimeSeriesCollection)
       .HasForeignKey(elt => elt.CollectionId)
+      .HasConstraintName("fk_report_time_series_instance_report_time_series_collection_time_se")
       .OnDelete(DeleteBehavior.Cascade);
 
     var reportTimeSeriesDb = modelBuilder.Entity<ReportTimeSeriesDb>();
@@ -82,6 +83,7 @@ internal sealed class ReportDbContext : DbContext
       .HasConversion<string>(new ReportDataSourceConverter());
 
     modelBuilder.Entity<ReportTemplateLibraryCategoryDb>(entity => { entity.HasIndex(e => e.Name).IsUnique(); });
+    modelBuilder.Entity<ReportTemplateLibraryDb>().HasOne(e => e.TemplateFile).WithMany().HasConstraintName("fk_report_template_library_report_template_library_file_template_fil");
 
     modelBuilder.Entity<ReportLogDb>(entity => {
       entity.ToTable("ReportLog", schema: "em2s");
@@ -95,6 +97,7 @@ internal sealed class ReportDbContext : DbContext
       entity.Property(r => r.PreviousPeriod).HasConversion<int?>(new NullableTimeSpanFromSecondConverter());
       entity.Property(r => r.NextPeriod).HasConversion<int?>(new NullableTimeSpanFromSecondConverter());
       entity.HasMany(e => e.Subscriptions).WithOne(e => e.Report).HasForeignKey(e => e.ReportId).HasPrincipalKey(e => e.ReportId).OnDelete(DeleteBehavior.Cascade);
+      entity.HasOne(e => e.TimeSeriesCollection).WithMany().HasConstraintName("fk_report_instance_report_time_series_collection_time_series_collect");
     });
 
     modelBuilder.Entity<ReportTimeSeriesAggregationDb>(entity => { entity.Property(e => e.Period).HasConversion(new ReportPeriodConverter()); });

@@ -1,7 +1,7 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Logging;
 
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 using Lordetro.Em2s.Application.Reporting.Repository.Sql;
 

@@ -2,7 +2,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using Microsoft.EntityFrameworkCore;
 
-using FendaVia.Em2s;
+using RallavikSystems.Em2s;
 
 using Lordetro.Em2s.Application.Reporting.Repository.Sql;
 

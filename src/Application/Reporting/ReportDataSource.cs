@@ -1,0 +1,7 @@
+namespace Lordetro.Em2s.Application.Reporting
+{
+    public class ReportDataSource
+    {
+        public string Id { get; set; }
+    }
+}

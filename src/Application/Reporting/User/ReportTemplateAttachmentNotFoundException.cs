@@ -1,0 +1,10 @@
+namespace Lordetro.Em2s.Application.Reporting.User
+{
+    public class ReportTemplateAttachmentNotFoundException : Exception
+    {
+        public ReportTemplateAttachmentNotFoundException(string message)
+            : base(message)
+        {
+        }
+    }
+}

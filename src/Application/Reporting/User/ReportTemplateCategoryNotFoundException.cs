@@ -1,0 +1,10 @@
+namespace Lordetro.Em2s.Application.Reporting.User
+{
+    public class ReportTemplateCategoryNotFoundException : Exception
+    {
+        public ReportTemplateCategoryNotFoundException(string message)
+            : base(message)
+        {
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Lordetro.Em2s.Application.Reporting.User
+{
+    public class ReportTemplateStillUsedException : Exception
+    {
+        public ReportTemplateStillUsedException(string message)
+            : base(message)
+        {
+        }
+    }
+}
