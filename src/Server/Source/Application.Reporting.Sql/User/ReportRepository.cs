@@ -197,7 +197,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
         public async Task<ReportReference> CloneAsync(System.Guid reportId, string accountId, System.Threading.CancellationToken cancellationToken)
         {
             ReportDb report = await dbContext.Reports.AsNoTracking()
-                                             .Include(r => r.ReportTemplate)
+                                             .Include(r => r.ReportTemplate).ThenInclude(t => t.TemplateFile)
                                              .Include(r => r.TimeSeriesCollection)
                                              .ThenInclude(g => g.TimeSeries)
                                              .ThenInclude(a => a.Aggregations)
@@ -604,7 +604,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
             report.TimeSeriesCollection.DataBufferAfter = reportDb.TimeSeriesCollection.DataBufferAfter;
             report.TimeSeriesCollection.DataBufferBefore = reportDb.TimeSeriesCollection.DataBufferBefore;
 
-            var previousPosition = 0;
+            var previousPosition = -1;
             var allTimeSeries = new List<ReportTimeSeries>();
             foreach(ReportTimeSeriesDb reportTSDb in reportDb.TimeSeriesCollection.TimeSeries.OrderBy(elt => elt.Position))
             {
