@@ -76,7 +76,7 @@ internal class ReportLogRepository : IReportLogRepository
             ByteCount = request.ByteCount,
             Status = request.Status,
             Format = request.Format,
-            JsonParameters = request.Parameters.ToJson(),
+            JsonParameters = request.Parameters?.ToJson(),
             RowCount = request.RowCount
         };
 
@@ -93,7 +93,7 @@ internal class ReportLogRepository : IReportLogRepository
         var deletionDate = DateTime.UtcNow.Date.AddDays(-executionLogDaysKept);
         logger.LogInformation("Remove report log entries older than {Date}.", deletionDate);
 
-        var query = $@"DELETE FROM {schema}.{tableName} WHERE {nameof(ReportLogDb.TimeStart)} <= {{0}}";
+        var query = $@"DELETE FROM ""{schema}"".""{tableName}"" WHERE ""{entityType.FindProperty(nameof(ReportLogDb.TimeStart)).GetColumnName()}"" <= {{0}}";
 
         return dbContext.Database.ExecuteSqlRawAsync(query, deletionDate);
     }
