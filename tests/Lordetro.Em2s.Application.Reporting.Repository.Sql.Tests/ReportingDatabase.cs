@@ -71,12 +71,15 @@ public abstract class ReportingDatabase : IAsyncLifetime
     /// <summary>Resolves a service in a new scope, so that each call reads the database anew.</summary>
     protected T Get<T>() => provider.CreateScope().ServiceProvider.GetRequiredService<T>();
 
-    protected async Task<long> CountAsync(string table)
+    protected Task<long> CountAsync(string table) => ScalarAsync<long>($"SELECT count(*) FROM em2s.\"{table}\"");
+
+    protected async Task<T> ScalarAsync<T>(string sql)
     {
         await using var connection = new NpgsqlConnection(ConnectionString);
         await connection.OpenAsync();
-        await using var command = new NpgsqlCommand($"SELECT count(*) FROM em2s.\"{table}\"", connection);
-        return (long)await command.ExecuteScalarAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        var value = await command.ExecuteScalarAsync();
+        return value is T typed ? typed : default;
     }
 
     private static async Task ExecuteAdminAsync(string sql)

@@ -1,5 +1,4 @@
 using Lordetro.Em2s.Application.Reporting.User;
-using Npgsql;
 using Xunit;
 
 namespace Lordetro.Em2s.Application.Reporting.Repository.Sql.Tests;
@@ -31,12 +30,7 @@ public class TemplateRepositoryTests : ReportingDatabase
         var file = await Get<IReportAttachmentRepository>().DownloadFileAsync(id, None);
         Assert.Equal(("chart.png", ReportTemplateFormat.Png), (file.FileName, file.FileFormat));
         Assert.Equal([1, 2, 3, 4], file.Content);
-        await using (var connection = new NpgsqlConnection(ConnectionString))
-        {
-            await connection.OpenAsync();
-            await using var command = new NpgsqlCommand("SELECT creation_date FROM em2s.\"ReportAttachment\"", connection);
-            Assert.Equal(TimeService.GetCurrentUtcTimeInSeconds(), (DateTime)await command.ExecuteScalarAsync());
-        }
+        Assert.Equal(TimeService.GetCurrentUtcTimeInSeconds(), await ScalarAsync<DateTime>("SELECT creation_date FROM em2s.\"ReportAttachment\""));
 
         await Get<IReportAttachmentRepository>().DeleteAsync(id, None);
 
