@@ -115,6 +115,17 @@ public class ReportRepositoryTests : ReportingDatabase
     }
 
     [Fact]
+    public async Task A_data_source_of_an_unregistered_kind_reads_back_as_a_plain_data_source()
+    {
+        var id = (await Get<IReportRepository>().SaveAsync(Request("Legacy", null, Series("a", "kWh")), "alice", None)).Id;
+        await ScalarAsync<int>("UPDATE em2s.\"ReportTimeSeriesInstance\" SET data_source = '{\"dataSourceType\":\"retired\",\"id\":\"old-1\",\"unit\":\"kWh\"}'");
+
+        var source = Assert.Single((await Get<IReportRepository>().GetAsync(id, ReportQueryExpandType.All, None)).TimeSeriesCollection.TimeSeries).DataSource;
+
+        Assert.Equal((typeof(ReportDataSource), "old-1"), (source.GetType(), source.Id));
+    }
+
+    [Fact]
     public async Task List_filters_by_parent_name_type_and_period_type_and_counts_before_paging()
     {
         var repository = Get<IReportRepository>();
