@@ -124,15 +124,10 @@ public class FakeReportTypeService : IReportTypeService
 
 public class FakeExtensionProvider : IReportTemplateFileExtensionProvider
 {
-    public bool TryGetFileFormat(string fileName, out ReportTemplateFormat fileFormat)
+    private static readonly Dictionary<string, ReportTemplateFormat> Formats = new(StringComparer.OrdinalIgnoreCase)
     {
-        fileFormat = Path.GetExtension(fileName).ToLowerInvariant() switch
-        {
-            ".xlsx" => ReportTemplateFormat.Excel,
-            ".xls" => ReportTemplateFormat.ExcelLegacy,
-            ".png" => ReportTemplateFormat.Png,
-            _ => (ReportTemplateFormat)(-1)
-        };
-        return (int)fileFormat >= 0;
-    }
+        [".xlsx"] = ReportTemplateFormat.Excel, [".xls"] = ReportTemplateFormat.ExcelLegacy, [".png"] = ReportTemplateFormat.Png
+    };
+
+    public bool TryGetFileFormat(string fileName, out ReportTemplateFormat fileFormat) => Formats.TryGetValue(Path.GetExtension(fileName), out fileFormat);
 }
