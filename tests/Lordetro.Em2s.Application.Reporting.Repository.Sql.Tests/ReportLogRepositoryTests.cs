@@ -58,4 +58,15 @@ public class ReportLogRepositoryTests : ReportingDatabase
         Assert.Equal(2, kept.Count);
         Assert.All(kept, log => Assert.True(log.TimeStart > limit));
     }
+
+    [Fact]
+    public async Task Remove_old_log_entries_stops_when_cancelled()
+    {
+        var reportId = Guid.NewGuid();
+        await Get<IReportLogRepository>().AddLogsAsync(Log(reportId, DateTime.UtcNow.AddDays(-60)), None);
+
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => Get<IReportLogRepository>().RemoveOldLogEntries(new CancellationToken(true)));
+
+        Assert.Single(await Get<IReportLogRepository>().GetLogsAsync(reportId, None));
+    }
 }

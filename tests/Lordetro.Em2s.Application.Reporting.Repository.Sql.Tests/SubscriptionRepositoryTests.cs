@@ -80,6 +80,7 @@ public class SubscriptionRepositoryTests : ReportingDatabase
     [Theory]
     [InlineData(ReportPeriodType.Hour, null, "2024-03-13T10:30:15Z", "2024-03-13T11:00:00Z")]
     [InlineData(ReportPeriodType.Hour, "00:15:00", "2024-03-13T10:30:15Z", "2024-03-13T11:15:00Z")]
+    [InlineData(ReportPeriodType.Hour, "03:00:00", "2024-03-13T10:30:15Z", "2024-03-13T11:00:00Z")]
     [InlineData(ReportPeriodType.Day, null, "2024-03-13T10:30:15Z", "2024-03-13T23:00:00Z")]
     [InlineData(ReportPeriodType.Day, null, "2024-03-13T23:00:00Z", "2024-03-14T23:00:00Z")]
     [InlineData(ReportPeriodType.Week, null, "2024-03-13T10:30:15Z", "2024-03-17T23:00:00Z")]

@@ -20,8 +20,12 @@ namespace Lordetro.Em2s.Application.Reporting.User
         public DateTime GetNext(DateTime utcNow, TimeZoneInfo timeZone)
         {
             var localNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utcNow, DateTimeKind.Utc), timeZone);
-            // Start one period back: an offset longer than a period can still fall after now.
+            // Start one period before the last publication at or before now: an offset of several periods can still fall after now.
             var start = Advance(GetPeriodStart(localNow), -1);
+            while (start + offset > localNow)
+            {
+                start = Advance(start, -1);
+            }
             while (true)
             {
                 var local = start + offset;

@@ -95,6 +95,6 @@ internal class ReportLogRepository : IReportLogRepository
 
         var query = $@"DELETE FROM ""{schema}"".""{tableName}"" WHERE ""{entityType.FindProperty(nameof(ReportLogDb.TimeStart)).GetColumnName()}"" <= {{0}}";
 
-        return dbContext.Database.ExecuteSqlRawAsync(query, deletionDate);
+        return dbContext.Database.ExecuteSqlRawAsync(query, new object[] { deletionDate }, cancellationToken);
     }
 }
