@@ -28,7 +28,14 @@ new InfrastructureInitializationContext
 }.ConfigureReportingDatabaseInfrastructure();
 
 await using var provider = services.BuildServiceProvider();
-T Get<T>() => provider.CreateScope().ServiceProvider.GetRequiredService<T>();
+// Each lookup gets its own scope, so that each call reads the database anew; the scopes are disposed at the end.
+var scopes = new List<IServiceScope>();
+T Get<T>()
+{
+    var scope = provider.CreateScope();
+    scopes.Add(scope);
+    return scope.ServiceProvider.GetRequiredService<T>();
+}
 var none = CancellationToken.None;
 
 // Template library: one category (kept from a previous run) and one template.
@@ -95,6 +102,7 @@ foreach (var log in await Get<IReportLogRepository>().GetLogsAsync(reportId, non
 {
     Console.WriteLine($"Log {log.TimeStart:u}: {log.Status}, {log.RowCount} rows, period {log.Parameters.PeriodStart:d} to {log.Parameters.PeriodEnd:d}");
 }
+scopes.ForEach(scope => scope.Dispose());
 
 public class MeterDataSource : ReportDataSource
 {
