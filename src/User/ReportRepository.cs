@@ -88,8 +88,8 @@ namespace Lordetro.Em2s.Application.Reporting.User
             {
                 if(!string.IsNullOrEmpty(queryFilter.ReportName))
                 {
-                    string lowerCaseName = queryFilter.ReportName.ToUpper();
-                    reports = reports.Where(e => e.Name.ToUpper().Contains(lowerCaseName));
+                    string upperCaseName = queryFilter.ReportName.ToUpper();
+                    reports = reports.Where(e => e.Name.ToUpper().Contains(upperCaseName));
                 }
 
                 if(!string.IsNullOrEmpty(queryFilter.ReportTypeId))
@@ -106,9 +106,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
 
             IQueryable<ReportDb> pagedReports = reports.OrderBy(elt => elt.Name).Skip(skip).Take(limit);
 
-            var reportResult = new ReportsChunk {Reports = await ListInternalAsync(pagedReports, queryExpand, cancellationToken), TotalReportsCount = await reports.CountAsync(cancellationToken)};
-
-            return reportResult;
+            return new ReportsChunk {Reports = await ListInternalAsync(pagedReports, queryExpand, cancellationToken), TotalReportsCount = await reports.CountAsync(cancellationToken)};
         }
 
         /// <inheritdoc />
@@ -156,7 +154,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
             await UpdateReportTemplateAsync(request, existingReport, cancellationToken);
 
             // store update reference
-            // We need to know if the period as changed to compute the next pulbication
+            // We need to know if the period has changed to compute the next publication
             bool periodChanged = existingReport.Period != request.Period;
 
             // Update report model
@@ -412,18 +410,18 @@ namespace Lordetro.Em2s.Application.Reporting.User
 
             // This position has to be updated manually because if we do not have a data source, we will ignore
             // some timeseries
-            int name = 0;
+            int position = 0;
             foreach(ReportTimeSeriesCreationRequest ts in request.TimeSeriesCollection.TimeSeries)
             {
                 if(string.IsNullOrEmpty(ts.DataSource?.Id))
                 {
-                    name++;
+                    position++;
                     continue;
                 }
 
                 ReportTimeSeriesDb reportTSDb = new ReportTimeSeriesDb
                                                 {
-                                                    Position = name,
+                                                    Position = position,
                                                     IncludeDate = ts.IncludeDate,
                                                     IncludeDataComment = ts.IncludeDataComment,
                                                     DisplayValueType = ts.DisplayValueType,
@@ -452,7 +450,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
                 }
 
                 existingReport.TimeSeriesCollection.TimeSeries.Add(reportTSDb);
-                name++;
+                position++;
             }
         }
 
@@ -704,9 +702,9 @@ namespace Lordetro.Em2s.Application.Reporting.User
 
             var recurringPeriod = period.ToRecurringPeriod();
             DateTime next = recurringPeriod.GetNext(timeService.GetCurrentUtcTime(), timeService.TimeZone);
-            await foreach(ReportSubscriptionDb suscription in reportSubscriptions.AsAsyncEnumerable().WithCancellation(cancellationToken))
+            await foreach(ReportSubscriptionDb subscription in reportSubscriptions.AsAsyncEnumerable().WithCancellation(cancellationToken))
             {
-                suscription.NextPublication = next;
+                subscription.NextPublication = next;
             }
         }
 
