@@ -59,7 +59,6 @@ namespace Lordetro.Em2s.Application.Reporting.User
         public async Task<ICollection<ReportTemplateLibraryCategory>> GetAllAsync(CancellationToken cancellationToken)
         {
             return (await dbContext.Categories.AsQueryable()
-                                .Select(category => category)
                                 .ToListAsync(cancellationToken))
                                 .ConvertAll(category => new ReportTemplateLibraryCategory
                                 {

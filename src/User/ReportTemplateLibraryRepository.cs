@@ -58,7 +58,7 @@ internal class ReportTemplateLibraryRepository : IReportTemplateLibraryRepositor
     {
         var templateLibraryDb = await dbContext.TemplatesLibrary
                                                .Include(r => r.Category)
-                                               .Where(report => report.TemplateLibraryId == templateId)
+                                               .Where(template => template.TemplateLibraryId == templateId)
                                                .SingleOrDefaultAsync(cancellationToken);
 
         if (templateLibraryDb == null)
@@ -92,7 +92,6 @@ internal class ReportTemplateLibraryRepository : IReportTemplateLibraryRepositor
     {
         var reportTemplates = await dbContext.TemplatesLibrary
                                              .Include(r => r.Category)
-                                             .Select(report => report)
                                              .ToListAsync(cancellationToken);
 
         var templates = new List<ReportTemplateLibrary>();
