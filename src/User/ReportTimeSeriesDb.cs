@@ -19,7 +19,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
         public bool IncludeNextData { get; set; }
         public bool IncludeTimeSeriesInfos { get; set; }
 
-        public Lordetro.Em2s.Application.Reporting.ReportDataSource DataSource { get; set; } = null!;
+        public ReportDataSource DataSource { get; set; } = null!;
         public ReportTimeSeriesCollectionDb TimeSeriesCollection { get; set; } = null!;
         public ICollection<ReportTimeSeriesAggregationDb> Aggregations { get; set; } = null!;
     }

@@ -1,4 +1,3 @@
-#nullable disable
 using System;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Infrastructure;
