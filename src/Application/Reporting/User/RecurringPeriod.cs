@@ -20,7 +20,7 @@ namespace Lordetro.Em2s.Application.Reporting.User
         public DateTime GetNext(DateTime utcNow, TimeZoneInfo timeZone)
         {
             var localNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(utcNow, DateTimeKind.Utc), timeZone);
-            // Start one period before the last publication at or before now: an offset of several periods can still fall after now.
+            // Start at least one period back, and back until start plus offset is not after now: an offset of several periods can still fall after now.
             var start = Advance(GetPeriodStart(localNow), -1);
             while (start + offset > localNow)
             {
